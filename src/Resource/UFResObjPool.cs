@@ -185,9 +185,8 @@ namespace UnityFramework.Resource
                     }
                     else
                     {
-                        // Downloaded bytes are neither mapped nor textual, so Download objects
-                        // also reach this log.
-                        if(string.IsNullOrEmpty(resObj.ResText))
+                        // Text and Download objects hold no Unity object but their text or bytes.
+                        if(string.IsNullOrEmpty(resObj.ResText) && resObj.DownloadBytes == null)
                         {
                             Debug.LogError("No valid resource in the resource object  when ClearUnUsedResObj! key:" + resObj.Key);
                         }

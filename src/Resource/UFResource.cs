@@ -15,7 +15,7 @@ namespace UnityFramework.Resource
         static UFLoadMgr m_ufLoadMgr;
         static UFResourceConfig m_ufResourceConf;
         static UFDeCompressMgr m_ufDecompressMgr;
-        static UFInstanceObjMgr m_ufInstanceObjMgr;
+        static UFInstanceObjectMgr m_ufInstanceObjMgr;
         static UFResObjPool m_ufResourcePool;
         static UFUnloadMgr m_ufUnloadMgr;
 
@@ -44,7 +44,7 @@ namespace UnityFramework.Resource
             get { return m_ufResourcePool; }
         }
 
-        internal static UFInstanceObjMgr UFInstanceObjMgr
+        internal static UFInstanceObjectMgr UFInstanceObjMgr
         {
             get { return m_ufInstanceObjMgr; }
         }
@@ -77,7 +77,7 @@ namespace UnityFramework.Resource
             m_ufLoadMgr = new UFLoadMgr();
             m_ufResourceConf = new UFResourceConfig();
             m_ufDecompressMgr = new UFDeCompressMgr();
-            m_ufInstanceObjMgr = new UFInstanceObjMgr();
+            m_ufInstanceObjMgr = new UFInstanceObjectMgr();
             m_ufResourcePool = new UFResObjPool();
             m_ufUnloadMgr = new UFUnloadMgr();
 
@@ -90,11 +90,14 @@ namespace UnityFramework.Resource
 
 
         /// <summary>
-        /// Clears the manager references and the init flag only; the root object is kept, so a
-        /// later Init creates a second one.
+        /// Clears the manager references and the init flag, and destroys the root object, so its
+        /// script stops updating the module and a later Init creates the only root.
         /// </summary>
         public static void DeInit()
         {
+            GameObject.Destroy(m_resRoot);
+            m_resRoot = null;
+            m_resRootScript = null;
             m_ufLoadMgr = null;
             m_ufResourceConf = null;
             m_ufDecompressMgr = null;
@@ -297,12 +300,11 @@ namespace UnityFramework.Resource
         }
 
         /// <summary>
-        /// decompressName is not passed on, so this overload uses the same key as ReqTexture(url,
-        /// callback).
+        /// Loads the texture named decompressName from the bundle, under a key of its own.
         /// </summary>
         public static string ReqTexture(string url,string decompressName, OnReqTextureCallback callback)
         {
-            return UFResource.ReqResource(UFResourceObjectType.Texture, url, "", callback,null,null);
+            return UFResource.ReqResource(UFResourceObjectType.Texture, url, decompressName, callback,null,null);
         }
 
         public static string ReqScene(string url, OnReqSceneCallback callback)

@@ -64,13 +64,15 @@ namespace UnityFramework.Runtime
             }
             else
             {
-                // A reused clone keeps the state it had when released, including being inactive,
-                // so the caller must reset and activate it.
+                // A reused clone keeps the state it had when released, but is activated again,
+                // as a new clone is.
                 UFPoolObject pObj = unUsedList[0];
                 unUsedList.RemoveAt(0);
                 usedList.Add(pObj);
                 pObj.UseStatus = UFPoolObject.Status.Used;
-                return pObj.PObject as GameObject;
+                GameObject reused = pObj.PObject as GameObject;
+                reused.SetActive(true);
+                return reused;
             }
         }
 
