@@ -70,12 +70,13 @@ namespace UnityEngine
 
         /// <summary>
         /// Advances Time by deltaTime, calls Update() on every live MonoBehaviour, then resumes each
-        /// coroutine whose owner lives and whose yielded WWW or AssetBundleRequest is done (a null
-        /// yield resumes in the next frame). An exception is logged and the frame goes on.
+        /// coroutine started before this frame whose owner lives and whose yielded WWW or
+        /// AssetBundleRequest is done. An exception is logged and the frame goes on.
         /// </summary>
         public static void PlayFrame(float deltaTime)
         {
             Time.Advance(deltaTime);
+            KeyValuePair<MonoBehaviour, IEnumerator>[] coroutines = s_coroutines.ToArray();
             foreach (MonoBehaviour behaviour in Behaviours.ToArray())
             {
                 MethodInfo update = behaviour.GetType().GetMethod("Update", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes);
@@ -92,7 +93,7 @@ namespace UnityEngine
                     Debug.LogError(e.InnerException);
                 }
             }
-            foreach (KeyValuePair<MonoBehaviour, IEnumerator> coroutine in s_coroutines.ToArray())
+            foreach (KeyValuePair<MonoBehaviour, IEnumerator> coroutine in coroutines)
             {
                 object waitFor = coroutine.Value.Current;
                 if ((waitFor is WWW && !((WWW)waitFor).isDone) || (waitFor is AssetBundleRequest && !((AssetBundleRequest)waitFor).isDone))
