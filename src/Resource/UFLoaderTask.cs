@@ -78,11 +78,12 @@ namespace UnityFramework.Resource
                 {
                     Debug.Log("Reload bundle: " + m_url + ", error msg: " + m_www.error);
                 }
-                // Retries start a fresh WWW without disposing the failed one; 5 retries means up
-                // to 6 attempts in total.
+                // Retries dispose the failed WWW and start a fresh one; 5 retries means up to 6
+                // attempts in total.
                 if (m_retryCount > 0)
                 {
                     m_retryCount--;
+                    SafeReleaseWWW();
                     StartLoad();
                 }
                 else

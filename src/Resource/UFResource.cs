@@ -232,10 +232,13 @@ namespace UnityFramework.Resource
             }
             else if (resObj.UFLoaderObjectType == UFResourceObjectType.Scene)
             {
-                // A scene keeps its bundle as the Unity object and takes a reference straight
-                // away, released in UnLoadScene; its task is not de-initialised, so the download
-                // stays open.
-                resObj.AddRef();
+                // A scene keeps its bundle as the Unity object and takes a reference while a
+                // request still waits for it, released in UnLoadScene; its task is not
+                // de-initialised, so the download stays open.
+                if (resObj.HasCallback)
+                {
+                    resObj.AddRef();
+                }
                 resObj.UnityObject = task.LoadedWWW.assetBundle;
 
                 resObj.Status = Status.Valid;
@@ -336,7 +339,7 @@ namespace UnityFramework.Resource
                 if (resObj.Status == Status.Loading || resObj.Status == Status.Decompressing)
                 {
                     // While still loading, dropping the callbacks is all that happens; the load
-                    // continues and the object stays pooled.
+                    // continues and the object stays pooled, but takes no reference when it ends.
                     resObj.ClearAllCallBack();
                     return;
                 }

@@ -64,6 +64,14 @@ namespace UnityFramework.Resource
             get { return Status == Status.Valid; }
         }
 
+        /// <summary>
+        /// False once every waiting request has been answered, cancelled or dropped by UnLoadScene.
+        /// </summary>
+        internal bool HasCallback
+        {
+            get { return m_callbackDic.Count > 0; }
+        }
+
         internal uint RefCount
         {
             get { return m_refCount; }

@@ -146,6 +146,12 @@ namespace UnityFramework.Tests
             UFResource.UnLoadScene(url);
             UFResource.ClearUnusedResourceObject();
             Assert.NotEqual("0", UFResource.ReqScene(url, b => { }));
+
+            // Unloaded while still loading: the finished load holds no reference.
+            UFResource.UnLoadScene(url);
+            Play(1);
+            UFResource.ClearUnusedResourceObject();
+            Assert.NotEqual("0", UFResource.ReqScene(url, b => { }));
         }
 
         [Fact]
