@@ -38,6 +38,9 @@ namespace UnityFramework.Resource
         internal void OnLoadFailed(UFLoaderTask task)
         {
             UnityEngine.Debug.LogError("Failed to load file, key is " + task.ResObj.Key);
+            // The failed object leaves the pool, so a later request for its key loads again.
+            task.ResObj.Destroy();
+            UFResource.UFResObjPool.RemoveResourceObject(task.ResObj.Key);
             task.DeInit();
             m_loadTaskList.Remove(task);
         }

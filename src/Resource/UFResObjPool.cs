@@ -78,6 +78,11 @@ namespace UnityFramework.Resource
             }
         }
 
+        internal void RemoveResourceObject(string key)
+        {
+            m_resObjDic.Remove(key);
+        }
+
         internal string AddCallbackToResourceObject(UFResourceObject resObj, System.Delegate callback)
         {
             if (callback == null)

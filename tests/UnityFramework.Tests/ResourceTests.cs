@@ -96,6 +96,9 @@ namespace UnityFramework.Tests
             Play(1);
             Assert.True(failed);
             Assert.Contains("Error: Failed to load file", m_log.ToString());
+            UFResource.ReqText(Url("missing.txt", "found"), t => text = t);
+            Play(1);
+            Assert.Equal("found", text);
             Assert.Equal("-1", UFResource.ReqText(Url("n.txt", "n"), null));
         }
 
