@@ -31,30 +31,29 @@ namespace UnityFramework.Runtime.Materials
             // packed.
             Rect[] rect = m_combineTex.PackTextures(textures.ToArray(), 0, 4096, true);
 
-            // This is not a copy: the loop rewrites the caller's UV array before meshUV is
-            // replaced with the atlas UVs.
-            Vector2[] tmpAtlasUV = meshUV;
-            m_atlasUV = new Vector2[tmpAtlasUV.Length];
-            int ab = 0;
+            // The loop rewrites the caller's UV array in place before meshUV is replaced with the
+            // atlas UVs.
+            m_atlasUV = new Vector2[meshUV.Length];
+            int texIndex = 0;
             for (int i = 0; i < m_atlasUV.Length; i++)
             {
                 // The tens part of u picks the packed texture and the rest is the local u. E.g.
                 // u=13.4 gives texture 1, local 3.4, which is over 2, so it becomes -6.6 on
                 // texture 2.
-                ab = (int)tmpAtlasUV[i].x / 10;
-                tmpAtlasUV[i].x = tmpAtlasUV[i].x - ab * 10;
-                if (tmpAtlasUV[i].x > 2)
+                texIndex = (int)meshUV[i].x / 10;
+                meshUV[i].x = meshUV[i].x - texIndex * 10;
+                if (meshUV[i].x > 2)
                 {
-                    tmpAtlasUV[i].x = tmpAtlasUV[i].x - 10;
-                    ab++;
+                    meshUV[i].x = meshUV[i].x - 10;
+                    texIndex++;
                 }
                 // An index past the last rect falls back to the last texture.
-                if (ab >= rect.Length)
+                if (texIndex >= rect.Length)
                 {
-                    ab = rect.Length - 1;
+                    texIndex = rect.Length - 1;
                 }
-                m_atlasUV[i].x = Mathf.Lerp(rect[ab].xMin, rect[ab].xMax, tmpAtlasUV[i].x);
-                m_atlasUV[i].y = Mathf.Lerp(rect[ab].yMin, rect[ab].yMax, tmpAtlasUV[i].y);
+                m_atlasUV[i].x = Mathf.Lerp(rect[texIndex].xMin, rect[texIndex].xMax, meshUV[i].x);
+                m_atlasUV[i].y = Mathf.Lerp(rect[texIndex].yMin, rect[texIndex].yMax, meshUV[i].y);
             }
 
             meshUV = m_atlasUV;
