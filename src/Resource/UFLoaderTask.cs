@@ -51,10 +51,8 @@ namespace UnityFramework.Resource
             m_script.StartCoroutine(CoroutineWWW(m_url));
         }
 
-        System.Collections.IEnumerator CoroutineWWW(string path)
+        System.Collections.IEnumerator CoroutineWWW(string url)
         {
-            string url = path;
-
             if (Application.platform == RuntimePlatform.WindowsWebPlayer
                 || Application.platform == RuntimePlatform.OSXWebPlayer)
             { 
