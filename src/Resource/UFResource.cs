@@ -15,14 +15,14 @@ namespace UnityFramework.Resource
         static UFLoadMgr m_ufLoadMgr;
         static UFResourceConfig m_ufResourceConf;
         static UFDeCompressMgr m_ufDecompressMgr;
-        static UFInstanceObjectMgr m_ufInstanceObjMgr;
+        static UFInstanceObjectMgr m_ufInstanceObjectMgr;
         static UFResObjPool m_ufResourcePool;
         static UFUnloadMgr m_ufUnloadMgr;
 
         static GameObject m_resRoot;
         static UFResRootScript m_resRootScript;
 
-        #region proterties
+        #region properties
 
         internal static UFLoadMgr UFLoadMgr
         {
@@ -44,9 +44,9 @@ namespace UnityFramework.Resource
             get { return m_ufResourcePool; }
         }
 
-        internal static UFInstanceObjectMgr UFInstanceObjMgr
+        internal static UFInstanceObjectMgr UFInstanceObjectMgr
         {
-            get { return m_ufInstanceObjMgr; }
+            get { return m_ufInstanceObjectMgr; }
         }
 
         internal static UFResourceConfig UFResourceConfig
@@ -77,7 +77,7 @@ namespace UnityFramework.Resource
             m_ufLoadMgr = new UFLoadMgr();
             m_ufResourceConf = new UFResourceConfig();
             m_ufDecompressMgr = new UFDeCompressMgr();
-            m_ufInstanceObjMgr = new UFInstanceObjectMgr();
+            m_ufInstanceObjectMgr = new UFInstanceObjectMgr();
             m_ufResourcePool = new UFResObjPool();
             m_ufUnloadMgr = new UFUnloadMgr();
 
@@ -101,7 +101,7 @@ namespace UnityFramework.Resource
             m_ufLoadMgr = null;
             m_ufResourceConf = null;
             m_ufDecompressMgr = null;
-            m_ufInstanceObjMgr = null;
+            m_ufInstanceObjectMgr = null;
             m_ufResourcePool = null;
             m_ufUnloadMgr = null;
             s_bInit = false;
